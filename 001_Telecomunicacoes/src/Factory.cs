@@ -1,0 +1,44 @@
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using ModuloComum.TelecomunicacoesEnum;
+using System.Data.OleDb;
+
+namespace Telecomunicacoes
+{
+   public sealed  class Factory
+    {
+       private Factory() { }
+
+        public static IUtilizador CriaServicoUtilizador()
+        {
+            return new Utilizador();
+        }
+
+        public static ICartao CriaServicoCartao()
+        {
+            return new Cartao();
+        }
+
+        public static IChamada CriaServicoChamada()
+        {
+            return new Chamada();
+        }
+        public static ICliente CriaServicoCliente()
+        {
+            return new Cliente();
+        }
+
+        public static ITarifario CriaServicoTarifario()
+        {
+            return new Tarifario();
+        }
+
+
+
+       
+        
+    }
+}

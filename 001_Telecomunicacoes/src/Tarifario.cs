@@ -1,0 +1,122 @@
+using System;
+using System.Data;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using ModuloComum.TelecomunicacoesEnum;
+using System.Text;
+using System.Data.OleDb;
+
+namespace Telecomunicacoes
+{
+    class Tarifario:ITarifario
+    {
+        #region ITarifario Members
+
+        //Cria o tarifário à base de dados
+        EnumGeral ITarifario.CriarPlanoTarifario(string login, string password, DataSet DetalheTarifario)
+        {
+            Utilizador utilizador=new Utilizador();
+            if (utilizador.ValidaUtilizador(login, password) == EnumGeral.tipoUtilizadorAdministrador)
+            {
+                if (DetalheTarifario != null && DetalheTarifario.Tables.Count == 0 && DetalheTarifario.Tables[0].Rows.Count > 0)
+                {
+                    //Prossegue na criação do tarifário
+                }
+                else
+                    return EnumGeral.ADataSetTarifarioNaoPodeEstarVazio;
+            }
+            else
+                return EnumGeral.UtilizadorNaoExiste;
+
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        //Altera os dados referentes a um tarifário 
+        EnumGeral ITarifario.AlterarPlanoTarifario(string login, string password, int codigoTarifario, DataSet DetalheTarifario)
+        {
+            Utilizador utilizador = new Utilizador();
+            if (utilizador.ValidaUtilizador(login,password) == EnumGeral.tipoUtilizadorAdministrador)
+            {
+                DataSet ds = new DataSet();
+
+                object[] campos ={ "@codTarifario", OleDbType.Integer, codigoTarifario.ToString() };
+
+                //Vê se o tarifário existe
+                ds = UtilBD.ExecuteDataSet("select codTarifario from tblTarifarios where codTarifario=?", campos);
+                if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
+                {
+                    //Prossegue com a alteração dos dados do tarifário
+                    throw new Exception("Zona do código ainda não implementada, o código do tarifário existe....");
+                }
+                else
+                    return EnumGeral.ErroAlterarTarifario;
+            }
+            else
+                return EnumGeral.UtilizadorNaoExiste;
+        }
+
+        //Obtém os detalhes associados a um tarifário
+        DataSet ITarifario.ObterDetalheTarifario(string login, string password, int codigoTarifario)
+        {
+            Utilizador utilizador = new Utilizador();
+            EnumGeral user_autentication=utilizador.ValidaUtilizador(login,password);//Efectua a auntenticação do utilizador
+            object[] campos ={ "@codTarifario", OleDbType.Integer, codigoTarifario.ToString() };
+
+            if ((int)user_autentication != (int)EnumGeral.UtilizadorNaoExiste)
+            {
+                StringBuilder stSql = new StringBuilder();
+
+                //Obtém os dados do tarifário e do detalhe do tarifário
+                stSql.Append("select tblTarifarios.codTarifario,tblTarifarios.tipoTarifario,tblTarifarios.descricao,");
+                stSql.Append("tblTarifarios.dataInicioTarifario,tblTarifarios.valorComissao,tarifarioSemana,indicativoRedeDestino,redeFixa,periodo,custo,horaInicio");
+                stSql.Append(" from TblTarifarios inner join tbltarifarioDetalhe on tblTarifarioDetalhe.codtarifario=tblTarifarios.codTarifario");
+                stSql.Append(" where tblTarifarios.codTarifario=?");
+
+                return UtilBD.ExecuteDataSet(stSql.ToString(), campos);
+            }
+            else
+                return null;
+        }
+
+        //Obtém as "estruturas" de tabelas dos campos associados a um tarifário
+        DataSet ITarifario.ObterDetalheTarifario(string login, string password)
+        {
+            DataSet ds = new DataSet();
+            DataSet dsTable = new DataSet();
+            ds = UtilBD.ExecuteDataSet("select top 1 * from tblTarifarios ;", null);
+            ds.Tables[0].TableName = "Tarifario";
+            dsTable.Tables.Add(ds.Tables[0].Clone());
+
+            ds = UtilBD.ExecuteDataSet("select top 1 * from tblTarifarioDetalhe;", null);
+            ds.Tables[0].TableName = "TarifarioDetalhe";
+            dsTable.Tables.Add(ds.Tables[0].Clone());
+
+            if (dsTable != null && dsTable.Tables.Count > 0)
+            {
+                dsTable.Tables[0].Rows.Clear();
+                return dsTable;
+            }
+            else
+                return null;
+        }
+
+        //Devolve os tarifários que foram criados
+        System.Data.DataSet ITarifario.ObterTarifarios(string login, string password)
+        {
+            Utilizador utilizador = new Utilizador();
+            EnumGeral user_autentication=utilizador.ValidaUtilizador(login,password);//Efectua a auntenticação do utilizador 
+            if ((int)user_autentication != (int)EnumGeral.UtilizadorNaoExiste)
+            {
+                //Obtém os dados do tarifário
+                return UtilBD.ExecuteDataSet("select codTarifario,tipoTarifario,descricao,dataInicioTarifario,valorComissao from TblTarifarios",null);
+            }
+            else
+                return null;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,48 @@
+using System.Data;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using ModuloComum.TelecomunicacoesEnum;
+using System.Data.OleDb;
+
+namespace Telecomunicacoes
+{
+    class Utilizador:IUtilizador
+    {
+        #region IUtilizador Members
+
+        
+        //Valida o utilizador pelo login e pela password
+        public EnumGeral ValidaUtilizador(string login, string password)
+        {
+            DataSet ds = new DataSet();
+            object[] campos ={ "@login", OleDbType.WChar, login, "@password", OleDbType.WChar, password };
+            ds = UtilBD.ExecuteDataSet("select codUtilizador,nome,tipoUtilizador,login,password from tblUtilizadores where login=? and password=?", campos);
+            if (ds.IsInitialized)
+            {
+                //Se o utilizador existe, então verifica se é utilizador ou administrador
+                if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
+                {
+                    if (ds.Tables[0].Rows[0]["TipoUtilizador"].ToString() == "1")
+                        return (EnumGeral)(int)EnumGeral.tipoUtilizadorAdministrador;
+                    else
+                        return (EnumGeral)(int)EnumGeral.TipoUtilizadorNormal;
+                }
+                else
+                    return (EnumGeral)EnumGeral.UtilizadorNaoExiste;
+            }
+            else
+                return (EnumGeral)EnumGeral.UtilizadorNaoExiste;
+        }
+
+        public string ObterNome(string login, string password, string loginAPesquisar)
+        {
+            return null;
+        }
+
+
+        #endregion
+    }
+}
