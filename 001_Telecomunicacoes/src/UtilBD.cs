@@ -3,9 +3,6 @@ using System.Configuration;
 using System.Data;
 using System.Data.OleDb;
 using System.Web;
-using System.Web.UI;
-using System.Web.UI.HtmlControls;
-using System.Web.UI.WebControls;
 using ModuloComum.TelecomunicacoesEnum;
 
 
@@ -16,9 +13,9 @@ namespace Telecomunicacoes
         public UtilBD() {
 
         }
-        // caminho por defeito da base de dados provisória....
+        // ligação por defeito, o caminho da base de dados vem da configuração (CaminhoBDPorDefeito)....
         public static string DEFAULT_CONN =
-        "Provider=Microsoft.Jet.OLEDB.4.0;User ID=;Password=;Mode=Share Deny None;Data Source=C:\\Documents and Settings\\pelnolor\\Ambiente de trabalho\\trabalhoValvavex\\bd.mdb";
+        "Provider=Microsoft.Jet.OLEDB.4.0;User ID=;Password=;Mode=Share Deny None;Data Source=";
         
         public static string CONN
         {
@@ -34,13 +31,13 @@ namespace Telecomunicacoes
         }
 
         // cria uma ligação à Base de Dados.....
-        private static OleDbConnection CreateOpenConnection()
+        public static OleDbConnection CreateOpenConnection()
         {
 
             try
             {
                 OleDbConnection conn = new OleDbConnection();
-                conn.ConnectionString = DEFAULT_CONN;
+                conn.ConnectionString = CONN;
                 conn.Open();
                 return conn;
             }

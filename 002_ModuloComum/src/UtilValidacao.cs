@@ -67,11 +67,11 @@ namespace ModuloComum
         }
     }
 
-    public static class TelecomunicacoesEnum
+    namespace TelecomunicacoesEnum
     {
         /// <summary>
         /// Negative codes signal failures and positive codes successes or states. The hundreds
-        /// digit groups them: general, user, card.
+        /// digit groups them: general, user, card, call, tariff.
         /// </summary>
         public enum EnumGeral
         {
@@ -99,6 +99,22 @@ namespace ModuloComum
             CARTAO_ACTIVO = 201,
             CARTAO_ASSINATURA = 202,
             CARTAO_RECARREGAVEL = 203,
+
+            // Nomes usados pelo módulo de telecomunicações
+            UtilizadorNaoExiste = UTILIZADOR_INVALIDO,
+            tipoUtilizadorAdministrador = UTILIZADOR_ADMINISTRADOR,
+            TipoUtilizadorNormal = UTILIZADOR_AUTENTICACAO_SUCESSO,
+            SemSaldoParaTarifario = CARTAO_SEM_SALDO,
+            NumeroNaoTemCartaoAssociado = CARTAO_INVALIDO,
+            HaCartaoMasNaoHaSaldoActual = CARTAO_ASSINATURA,
+
+            // Enums related à chamada
+            JaExisteUmaChamada = -301,
+            ChamadaComHistorico = 301,
+
+            // Enums related ao tarifário
+            ADataSetTarifarioNaoPodeEstarVazio = -401,
+            ErroAlterarTarifario = -402,
         }
     }
 }
