@@ -15,5 +15,13 @@ namespace Testes
             Assert.Equal(EnumGeral.UTILIZADOR_AUTENTICACAO_SUCESSO, utilizador.ValidaUtilizador("operador", "op"));
             Assert.Equal(EnumGeral.UTILIZADOR_INVALIDO, utilizador.ValidaUtilizador("admin", "errada"));
         }
+
+        [Fact]
+        public void ObterNomeDaONomeDoLoginPesquisado()
+        {
+            Assert.Equal("Operador", utilizador.ObterNome("admin", "admin", "operador"));
+            Assert.Null(utilizador.ObterNome("admin", "admin", "ninguem"));
+            Assert.Null(utilizador.ObterNome("admin", "errada", "operador"));
+        }
     }
 }

@@ -17,9 +17,14 @@ namespace Telecomunicacoes
             Utilizador utilizador=new Utilizador();
             if (utilizador.ValidaUtilizador(login, password) == EnumGeral.tipoUtilizadorAdministrador)
             {
-                if (DetalheTarifario != null && DetalheTarifario.Tables.Count == 0 && DetalheTarifario.Tables[0].Rows.Count > 0)
+                if (DetalheTarifario != null && DetalheTarifario.Tables.Count > 0 && DetalheTarifario.Tables[0].Rows.Count > 0)
                 {
                     //Prossegue na criação do tarifário
+                    OleDbConnection conn = UtilBD.CreateOpenConnection();
+                    int codTarifario = UtilBD.InsertAndGetID(conn, "insert into tblTarifarios(tipoTarifario) values(?)",
+                        new object[] { "@tipoTarifario", OleDbType.WChar, DetalheTarifario.Tables[0].Rows[0]["tipoTarifario"] });
+                    GravaTarifario(conn, codTarifario, DetalheTarifario);
+                    conn.Close();
                 }
                 else
                     return EnumGeral.ADataSetTarifarioNaoPodeEstarVazio;
@@ -27,7 +32,7 @@ namespace Telecomunicacoes
             else
                 return EnumGeral.UtilizadorNaoExiste;
 
-            throw new Exception("The method or operation is not implemented.");
+            return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
         }
 
         //Altera os dados referentes a um tarifário 
@@ -45,7 +50,10 @@ namespace Telecomunicacoes
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
                     //Prossegue com a alteração dos dados do tarifário
-                    throw new Exception("Zona do código ainda não implementada, o código do tarifário existe....");
+                    OleDbConnection conn = UtilBD.CreateOpenConnection();
+                    GravaTarifario(conn, codigoTarifario, DetalheTarifario);
+                    conn.Close();
+                    return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
                 }
                 else
                     return EnumGeral.ErroAlterarTarifario;
@@ -114,5 +122,24 @@ namespace Telecomunicacoes
         }
 
         #endregion
+
+        //Grava o tarifário (primeira linha da primeira tabela) e substitui o seu detalhe pelas linhas da segunda tabela
+        private static void GravaTarifario(OleDbConnection conn, int codTarifario, DataSet DetalheTarifario)
+        {
+            DataRow tarifario = DetalheTarifario.Tables[0].Rows[0];
+            object[] campos ={ "@tipoTarifario", OleDbType.WChar, tarifario["tipoTarifario"], "@descricao", OleDbType.WChar, tarifario["descricao"],
+                "@dataInicioTarifario", OleDbType.Date, tarifario["dataInicioTarifario"], "@valorComissao", OleDbType.Double, tarifario["valorComissao"],
+                "@codTarifario", OleDbType.Integer, codTarifario };
+            UtilBD.ExecuteUpdate(conn, "update tblTarifarios set tipoTarifario=?,descricao=?,dataInicioTarifario=?,valorComissao=? where codTarifario=?", campos);
+            UtilBD.ExecuteUpdate(conn, "delete from tblTarifarioDetalhe where codTarifario=?", new object[] { "@codTarifario", OleDbType.Integer, codTarifario });
+            if (DetalheTarifario.Tables.Count > 1)
+                foreach (DataRow linha in DetalheTarifario.Tables[1].Rows)
+                {
+                    campos = new object[] { "@codTarifario", OleDbType.Integer, codTarifario, "@tarifarioSemana", OleDbType.Boolean, linha["tarifarioSemana"],
+                        "@indicativoRedeDestino", OleDbType.WChar, linha["indicativoRedeDestino"], "@redeFixa", OleDbType.Boolean, linha["redeFixa"],
+                        "@periodo", OleDbType.WChar, linha["periodo"], "@custo", OleDbType.Double, linha["custo"], "@horaInicio", OleDbType.Integer, linha["horaInicio"] };
+                    UtilBD.ExecuteUpdate(conn, "insert into tblTarifarioDetalhe(codTarifario,tarifarioSemana,indicativoRedeDestino,redeFixa,periodo,custo,horaInicio) values(?,?,?,?,?,?,?)", campos);
+                }
+        }
     }
 }

@@ -33,8 +33,16 @@ namespace Telecomunicacoes
                 return (EnumGeral)EnumGeral.UtilizadorNaoExiste;
         }
 
+        //Obtém o nome do utilizador com o login pesquisado
         public string ObterNome(string login, string password, string loginAPesquisar)
         {
+            if (ValidaUtilizador(login, password) != EnumGeral.UtilizadorNaoExiste)
+            {
+                object[] campos ={ "@login", OleDbType.WChar, loginAPesquisar };
+                DataSet ds = UtilBD.ExecuteDataSet("select nome from tblUtilizadores where login=?", campos);
+                if (ds.Tables[0].Rows.Count > 0)
+                    return ds.Tables[0].Rows[0]["nome"].ToString();
+            }
             return null;
         }
 
