@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using ModuloComum;
 using ModuloComum.TelecomunicacoesEnum;
 using System.Data.OleDb;
 
@@ -17,50 +18,71 @@ namespace Telecomunicacoes
                 return -1;
 
             Tarifario tarifario = new Tarifario();
+            if (ValidaTarifario(tarifario, login, password, codigoTarifarioAssociado) != EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO)
+                return -1;
 
-            return 0;
+            return InsereCartao(null, numeroTelefoneAssociado, DateTime.Today, 0, codigoTarifarioAssociado);
 
         }
 
         public int CriaCartao(string login, string password, int codigoCliente, int numeroTelefoneAssociado, string dataEmissao, float saldoActual, int codigoTarifarioAssociado)
         {
-            return 0;
+            if (ValidaTarifario(new Tarifario(), login, password, codigoTarifarioAssociado) != EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO)
+                return -1;
+            return InsereCartao(codigoCliente, numeroTelefoneAssociado, dataEmissao, saldoActual, codigoTarifarioAssociado);
         }
 
 
         EnumGeral ICartao.CriaCartao(string login, string password, string numeroAssociado)
         {
-            throw new Exception("The method or operation is not implemented.");
+            return RegistaCartao(login, password, numeroAssociado, null, null);
         }
 
         EnumGeral ICartao.CriaCartao(string login, string password, string numeroAssociado, int codigoCliente)
         {
-            throw new Exception("The method or operation is not implemented.");
+            return RegistaCartao(login, password, numeroAssociado, codigoCliente, null);
         }
 
         EnumGeral ICartao.CriaCartao(string login, string password, int codigoPlanoTarifario)
         {
-            throw new Exception("The method or operation is not implemented.");
+            EnumGeral resultado = ValidaTarifario(new Tarifario(), login, password, codigoPlanoTarifario);
+            if (resultado != EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO)
+                return resultado;
+            return RegistaCartao(login, password, null, null, codigoPlanoTarifario);
         }
 
         EnumGeral ICartao.AssociaNumeroAoCartao(string login, string password, string numeroCartao, string numeroTelefone)
         {
-            throw new Exception("The method or operation is not implemented.");
+            if (!UtilValidacao.ValidaNumeroTelefone(numeroTelefone))
+                return EnumGeral.ERRO_CONVERSAO_VALORES;
+            object[] campos ={ "@numeroTelefoneAssociado", OleDbType.Integer, numeroTelefone, "@codCartao", OleDbType.Integer, numeroCartao };
+            return AlteraCartao(login, password, "update tblCartoes set numeroTelefoneAssociado=? where codCartao=? and cancelado=false", campos);
         }
 
         string ICartao.ObterNumeroDeCartao(string login, string password, string numeroTelefone)
         {
-            throw new Exception("The method or operation is not implemented.");
+            Utilizador utilizador = new Utilizador();
+            if (utilizador.ValidaUtilizador(login, password) == EnumGeral.UtilizadorNaoExiste)
+                return null;
+            DataSet ds = ObterDetalhesCartaoActivo(numeroTelefone);
+            if (ds == null || ds.Tables[0].Rows.Count == 0)
+                return null;
+            return ds.Tables[0].Rows[0]["codCartao"].ToString();
         }
 
         EnumGeral ICartao.AlteraPlanoTarifario(string login, string password, string numeroTelefone, string numeroCartao, int codigoTarifa)
         {
-            throw new Exception("The method or operation is not implemented.");
+            EnumGeral resultado = ValidaTarifario(new Tarifario(), login, password, codigoTarifa);
+            if (resultado != EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO)
+                return resultado;
+            object[] campos ={ "@tarifario", OleDbType.Integer, codigoTarifa, "@codCartao", OleDbType.Integer, numeroCartao, "@numeroTelefoneAssociado", OleDbType.Integer, numeroTelefone };
+            return AlteraCartao(login, password, "update tblCartoes set tarifario=? where codCartao=? and numeroTelefoneAssociado=? and cancelado=false", campos);
         }
 
         EnumGeral ICartao.CancelarCartao(string login, string password, string numeroCartao, string numeroTelefone)
         {
-            throw new Exception("The method or operation is not implemented.");
+            object[] campos ={ "@codCartao", OleDbType.Integer, numeroCartao, "@numeroTelefoneAssociado", OleDbType.Integer, numeroTelefone };
+            return AlteraCartao(login, password, "update tblCartoes set cancelado=true where codCartao=? and numeroTelefoneAssociado=? and cancelado=false", campos);
         }
 
         EnumGeral ICartao.GerarFacturas(string login, string password, DateTime dataInicio, DateTime dataFim)
@@ -99,6 +121,52 @@ namespace Telecomunicacoes
             }
             else
                 return null;
+        }
+
+        //Verifica o utilizador e a existência do tarifário
+        private static EnumGeral ValidaTarifario(ITarifario tarifario, string login, string password, int codigoTarifario)
+        {
+            DataSet ds = tarifario.ObterTarifarios(login, password);
+            if (ds == null)
+                return EnumGeral.UtilizadorNaoExiste;
+            if (ds.Tables[0].Select("codTarifario=" + codigoTarifario).Length == 0)
+                return EnumGeral.OPERACAO_REALIZADA_COM_INSUCESO;
+            return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
+        }
+
+        //Insere um cartão não cancelado e devolve o seu código
+        private static int InsereCartao(object codigoCliente, object numeroTelefone, object dataEmissao, double saldoActual, object codigoTarifario)
+        {
+            object[] campos ={ "@codCliente", OleDbType.Integer, codigoCliente, "@numeroTelefoneAssociado", OleDbType.Integer, numeroTelefone,
+                "@dataEmissao", OleDbType.Date, dataEmissao, "@saldoActual", OleDbType.Double, saldoActual, "@tarifario", OleDbType.Integer, codigoTarifario };
+            OleDbConnection conn = UtilBD.CreateOpenConnection();
+            int codCartao = UtilBD.InsertAndGetID(conn, "insert into tblCartoes(codCliente,numeroTelefoneAssociado,dataEmissao,saldoActual,cancelado,tarifario) values(?,?,?,?,false,?)", campos);
+            conn.Close();
+            return codCartao;
+        }
+
+        //Cria um cartão com o que é dado, com a data de hoje e saldo 0
+        private static EnumGeral RegistaCartao(string login, string password, string numeroTelefone, object codigoCliente, object codigoTarifario)
+        {
+            Utilizador utilizador = new Utilizador();
+            if (utilizador.ValidaUtilizador(login, password) == EnumGeral.UtilizadorNaoExiste)
+                return EnumGeral.UtilizadorNaoExiste;
+            if (numeroTelefone != null && !UtilValidacao.ValidaNumeroTelefone(numeroTelefone))
+                return EnumGeral.ERRO_CONVERSAO_VALORES;
+            InsereCartao(codigoCliente, numeroTelefone, DateTime.Today, 0, codigoTarifario);
+            return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
+        }
+
+        //Altera um cartão não cancelado (CARTAO_INVALIDO se não existir)
+        private static EnumGeral AlteraCartao(string login, string password, string stSql, object[] campos)
+        {
+            Utilizador utilizador = new Utilizador();
+            if (utilizador.ValidaUtilizador(login, password) == EnumGeral.UtilizadorNaoExiste)
+                return EnumGeral.UtilizadorNaoExiste;
+            OleDbConnection conn = UtilBD.CreateOpenConnection();
+            int linhas = UtilBD.ExecuteUpdate(conn, stSql, campos);
+            conn.Close();
+            return linhas > 0 ? EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO : EnumGeral.CARTAO_INVALIDO;
         }
     }
 }
