@@ -1,6 +1,9 @@
 using System;
 using System.Data;
+using System.Data.OleDb;
+using System.Linq;
 using System.Web;
+using ModuloComum;
 using ModuloComum.TelecomunicacoesEnum;
 
 
@@ -12,29 +15,65 @@ namespace Telecomunicacoes
 
         EnumGeral ICliente.CriarCliente(string login, string password, string nome, string morada, string numeroContribuinte, string numeroBI, string numeroTelemovelAssociado, string numeroCartaoAssociado)
         {
-            throw new Exception("The method or operation is not implemented.");
+            return ((ICliente)this).CriarCliente(login, password, nome, morada, numeroContribuinte, numeroBI, new string[] { numeroTelemovelAssociado }, new string[] { numeroCartaoAssociado });
         }
 
+        //Cria o cliente e associa-lhe cada cartão com o número de telemóvel da mesma posição
         EnumGeral ICliente.CriarCliente(string login, string password, string nome, string morada, string numeroContribuinte, string numeroBI, string[] numeroTelemovelAssociado, string[] numeroCartaoAssociado)
         {
-            throw new Exception("The method or operation is not implemented.");
+            Utilizador utilizador = new Utilizador();
+            if (utilizador.ValidaUtilizador(login, password) == EnumGeral.UtilizadorNaoExiste)
+                return EnumGeral.UtilizadorNaoExiste;
+            if (!UtilValidacao.ValidaNumeroContribuinte(numeroContribuinte) || !UtilValidacao.ValidaNumeroBI(numeroBI)
+                || !Array.TrueForAll(numeroTelemovelAssociado, UtilValidacao.ValidaNumeroTelefone))
+                return EnumGeral.ERRO_CONVERSAO_VALORES;
+            if (numeroTelemovelAssociado.Length != numeroCartaoAssociado.Length)
+                return EnumGeral.OPERACAO_REALIZADA_COM_INSUCESO;
+            foreach (string numeroCartao in numeroCartaoAssociado)
+            {
+                object[] campos ={ "@codCartao", OleDbType.Integer, numeroCartao };
+                if (UtilBD.ExecuteDataSet("select codCartao from tblCartoes where codCartao=? and cancelado=false", campos).Tables[0].Rows.Count == 0)
+                    return EnumGeral.CARTAO_INVALIDO;
+            }
+
+            OleDbConnection conn = UtilBD.CreateOpenConnection();
+            int codCliente = UtilBD.InsertAndGetID(conn, "insert into tblClientes(nome,morada,numeroContribuinte,numeroBI) values(?,?,?,?)", CamposCliente(nome, morada, numeroContribuinte, numeroBI));
+            for (int i = 0; i < numeroCartaoAssociado.Length; i++)
+            {
+                object[] campos ={ "@codCliente", OleDbType.Integer, codCliente, "@numeroTelefoneAssociado", OleDbType.Integer, numeroTelemovelAssociado[i],
+                    "@codCartao", OleDbType.Integer, numeroCartaoAssociado[i] };
+                UtilBD.ExecuteUpdate(conn, "update tblCartoes set codCliente=?,numeroTelefoneAssociado=? where codCartao=?", campos);
+            }
+            conn.Close();
+            return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
         }
 
+        //Altera o cliente a partir da primeira linha da primeira tabela
         EnumGeral ICliente.AlteraCliente(string login, string password, int codigoCliente, DataSet detalhesCliente)
         {
-            throw new Exception("The method or operation is not implemented.");
+            Utilizador utilizador = new Utilizador();
+            if (utilizador.ValidaUtilizador(login, password) == EnumGeral.UtilizadorNaoExiste)
+                return EnumGeral.UtilizadorNaoExiste;
+            DataRow cliente = detalhesCliente.Tables[0].Rows[0];
+            if (!UtilValidacao.ValidaNumeroContribuinte(cliente["numeroContribuinte"].ToString()) || !UtilValidacao.ValidaNumeroBI(cliente["numeroBI"].ToString()))
+                return EnumGeral.ERRO_CONVERSAO_VALORES;
+            object[] campos = CamposCliente(cliente["nome"], cliente["morada"], cliente["numeroContribuinte"], cliente["numeroBI"], "@codCliente", OleDbType.Integer, codigoCliente);
+            OleDbConnection conn = UtilBD.CreateOpenConnection();
+            int linhas = UtilBD.ExecuteUpdate(conn, "update tblClientes set nome=?,morada=?,numeroContribuinte=?,numeroBI=? where codCliente=?", campos);
+            conn.Close();
+            return linhas > 0 ? EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO : EnumGeral.OPERACAO_REALIZADA_COM_INSUCESO;
         }
 
         DataSet ICliente.ObterCliente(string login, string password)
         {
             UtilBD utilBD = new UtilBD();
             
-            throw new Exception("The method or operation is not implemented.");
+            return ObterClientes(login, password, "", null);
         }
 
         DataSet ICliente.ObterCliente(string login, string password, int codigoCliente)
         {
-            throw new Exception("The method or operation is not implemented.");
+            return ObterClientes(login, password, " where codCliente=?", new object[] { "@codCliente", OleDbType.Integer, codigoCliente });
         }
 
 
@@ -43,5 +82,22 @@ namespace Telecomunicacoes
             throw new Exception("The method or operation is not implemented.");
         }
         #endregion
+
+        //Obtém os clientes (todos ou os da condição dada) se o utilizador for válido
+        private static DataSet ObterClientes(string login, string password, string condicao, object[] campos)
+        {
+            Utilizador utilizador = new Utilizador();
+            if (utilizador.ValidaUtilizador(login, password) == EnumGeral.UtilizadorNaoExiste)
+                return null;
+            return UtilBD.ExecuteDataSet("select codCliente,nome,morada,numeroContribuinte,numeroBI from tblClientes" + condicao, campos);
+        }
+
+        //Parâmetros dos dados do cliente, seguidos dos que forem dados
+        private static object[] CamposCliente(object nome, object morada, object numeroContribuinte, object numeroBI, params object[] outros)
+        {
+            object[] campos ={ "@nome", OleDbType.WChar, nome, "@morada", OleDbType.WChar, morada,
+                "@numeroContribuinte", OleDbType.WChar, numeroContribuinte, "@numeroBI", OleDbType.WChar, numeroBI };
+            return campos.Concat(outros).ToArray();
+        }
     }
 }
