@@ -85,14 +85,29 @@ namespace Telecomunicacoes
             return AlteraCartao(login, password, "update tblCartoes set cancelado=true where codCartao=? and numeroTelefoneAssociado=? and cancelado=false", campos);
         }
 
+        //Gera as facturas do período de todos os cartões
         EnumGeral ICartao.GerarFacturas(string login, string password, DateTime dataInicio, DateTime dataFim)
         {
-            throw new Exception("The method or operation is not implemented.");
+            Utilizador utilizador = new Utilizador();
+            if (utilizador.ValidaUtilizador(login, password) == EnumGeral.UtilizadorNaoExiste)
+                return EnumGeral.UtilizadorNaoExiste;
+            Factura factura = new Factura();
+            foreach (DataRow linha in UtilBD.ExecuteDataSet("select codCartao from tblCartoes").Tables[0].Rows)
+                factura.Gerar((int)linha["codCartao"], dataInicio, dataFim);
+            return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
         }
 
+        //Gera a factura do período do cartão activo do número
         EnumGeral ICartao.GerarFacturas(string login, string password, DateTime dataInicio, DateTime dataFim, string numeroTelefone)
         {
-            throw new Exception("The method or operation is not implemented.");
+            Utilizador utilizador = new Utilizador();
+            if (utilizador.ValidaUtilizador(login, password) == EnumGeral.UtilizadorNaoExiste)
+                return EnumGeral.UtilizadorNaoExiste;
+            string codCartao = ((ICartao)this).ObterNumeroDeCartao(login, password, numeroTelefone);
+            if (codCartao == null)
+                return EnumGeral.CARTAO_INVALIDO;
+            new Factura().Gerar(Convert.ToInt32(codCartao), dataInicio, dataFim);
+            return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
         }
 
 

@@ -77,9 +77,23 @@ namespace Telecomunicacoes
         }
 
 
+        //Gera as facturas do período dos cartões do cliente e devolve-as
         DataSet ICliente.GerarFacturas(string login, string password, int codigoCliente, DateTime dataInicio, DateTime dataFim)
         {
-            throw new Exception("The method or operation is not implemented.");
+            Utilizador utilizador = new Utilizador();
+            if (utilizador.ValidaUtilizador(login, password) == EnumGeral.UtilizadorNaoExiste)
+                return null;
+            DataSet facturas = new DataSet();
+            Factura factura = new Factura();
+            OleDbConnection conn = UtilBD.CreateOpenConnection();
+            object[] campos ={ "@codCliente", OleDbType.Integer, codigoCliente };
+            foreach (DataRow linha in UtilBD.ExecuteDataSet("select codCartao from tblCartoes where codCliente=?", campos).Tables[0].Rows)
+            {
+                campos = new object[] { "@codFactura", OleDbType.Integer, factura.Gerar((int)linha["codCartao"], dataInicio, dataFim) };
+                UtilBD.FillDataSet(conn, "select codFactura,codCartao,dataInicio,dataFim,valorTotal from tblFacturas where codFactura=?", campos, facturas, "Facturas");
+            }
+            conn.Close();
+            return facturas;
         }
         #endregion
 
