@@ -210,7 +210,7 @@ namespace Telecomunicacoes
             OleDbCommand cmd = new OleDbCommand(cmdText, tx.Connection);
             cmd.Transaction = tx;
             foreach(OleDbParameter par in parms)
-                  cmd.Parameters.Add(par);
+                  cmd.Parameters.Add((OleDbParameter)((ICloneable)par).Clone());
             return cmd.ExecuteNonQuery();
         }
 

@@ -43,11 +43,16 @@ namespace System.Data.OleDb
         public OleDbConnection Connection { get; internal set; }
     }
 
-    public class OleDbParameter
+    public class OleDbParameter : ICloneable
     {
         internal OleDbType Tipo;
 
         public object Value { get; set; }
+
+        object ICloneable.Clone()
+        {
+            return MemberwiseClone();
+        }
     }
 
     public class OleDbParameterCollection : List<OleDbParameter>
