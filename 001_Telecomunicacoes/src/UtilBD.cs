@@ -66,25 +66,43 @@ namespace Telecomunicacoes
         public static DataSet ExecuteDataSet(String select)
         {
             OleDbConnection conn = CreateOpenConnection();
-            DataSet ds = ExecuteDataSet(conn, select, null, null, null);
-            conn.Close();
-            return ds;
+            try
+            {
+                DataSet ds = ExecuteDataSet(conn, select, null, null, null);
+                return ds;
+            }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         public static DataSet ExecuteDataSet(String select, object[] parms)
         {
             OleDbConnection conn = CreateOpenConnection();
-            DataSet ds = ExecuteDataSet(conn, select, parms, null, null);
-            conn.Close();
-            return ds;
+            try
+            {
+                DataSet ds = ExecuteDataSet(conn, select, parms, null, null);
+                return ds;
+            }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         public static DataSet ExecuteDataSet(String conn, String select, object[] parms)
         {
             OleDbConnection cn = CreateOpenConnection(conn);
-            DataSet ds = ExecuteDataSet(cn, select, parms, null, null);
-            cn.Close();
-            return ds;
+            try
+            {
+                DataSet ds = ExecuteDataSet(cn, select, parms, null, null);
+                return ds;
+            }
+            finally
+            {
+                cn.Close();
+            }
         }
 
         public static DataSet ExecuteDataSet(OleDbConnection conn, String select)
@@ -158,9 +176,15 @@ namespace Telecomunicacoes
         public static Object ExecuteScalar(String conn, String select)
         {
             OleDbConnection cn = CreateOpenConnection(conn);
-            Object result = ExecuteScalar(cn, select);
-            cn.Close();
-            return result;
+            try
+            {
+                Object result = ExecuteScalar(cn, select);
+                return result;
+            }
+            finally
+            {
+                cn.Close();
+            }
         }
 
         public static Object ExecuteScalar(OleDbConnection conn, String select)
@@ -185,9 +209,15 @@ namespace Telecomunicacoes
         public static int ExecuteUpdate(String conn, String cmd)
         {
             OleDbConnection cn = CreateOpenConnection(conn);
-            int result = ExecuteUpdate(cn, cmd);
-            cn.Close();
-            return result;
+            try
+            {
+                int result = ExecuteUpdate(cn, cmd);
+                return result;
+            }
+            finally
+            {
+                cn.Close();
+            }
         }
         public static int ExecuteUpdate(OleDbConnection conn, String cmdText)
         {
@@ -240,9 +270,15 @@ namespace Telecomunicacoes
         public static int InsertAndGetID(String conn, String cmd)
         {
             OleDbConnection cn = CreateOpenConnection(conn);
-            int result = InsertAndGetID(cn, cmd);
-            cn.Close();
-            return result;
+            try
+            {
+                int result = InsertAndGetID(cn, cmd);
+                return result;
+            }
+            finally
+            {
+                cn.Close();
+            }
         }
         public static int InsertAndGetID(OleDbConnection conn, String cmdText)
         {
