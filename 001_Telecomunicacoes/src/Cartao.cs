@@ -155,9 +155,15 @@ namespace Telecomunicacoes
             object[] campos ={ "@codCliente", OleDbType.Integer, codigoCliente, "@numeroTelefoneAssociado", OleDbType.Integer, numeroTelefone,
                 "@dataEmissao", OleDbType.Date, dataEmissao, "@saldoActual", OleDbType.Double, saldoActual, "@tarifario", OleDbType.Integer, codigoTarifario };
             OleDbConnection conn = UtilBD.CreateOpenConnection();
-            int codCartao = UtilBD.InsertAndGetID(conn, "insert into tblCartoes(codCliente,numeroTelefoneAssociado,dataEmissao,saldoActual,cancelado,tarifario) values(?,?,?,?,false,?)", campos);
-            conn.Close();
-            return codCartao;
+            try
+            {
+                int codCartao = UtilBD.InsertAndGetID(conn, "insert into tblCartoes(codCliente,numeroTelefoneAssociado,dataEmissao,saldoActual,cancelado,tarifario) values(?,?,?,?,false,?)", campos);
+                return codCartao;
+            }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         //Cria um cartão com o que é dado, com a data de hoje e saldo 0
@@ -179,9 +185,15 @@ namespace Telecomunicacoes
             if (utilizador.ValidaUtilizador(login, password) == EnumGeral.UtilizadorNaoExiste)
                 return EnumGeral.UtilizadorNaoExiste;
             OleDbConnection conn = UtilBD.CreateOpenConnection();
-            int linhas = UtilBD.ExecuteUpdate(conn, stSql, campos);
-            conn.Close();
-            return linhas > 0 ? EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO : EnumGeral.CARTAO_INVALIDO;
+            try
+            {
+                int linhas = UtilBD.ExecuteUpdate(conn, stSql, campos);
+                return linhas > 0 ? EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO : EnumGeral.CARTAO_INVALIDO;
+            }
+            finally
+            {
+                conn.Close();
+            }
         }
     }
 }

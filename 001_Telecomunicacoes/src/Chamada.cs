@@ -75,15 +75,21 @@ namespace Telecomunicacoes
             double valor = CalculaValorTotalChamada(numeroOrigem, chamada["numeroDestino"].ToString(), (DateTime)chamada["instanteInicio"], dataHoraFim);
 
             OleDbConnection conn = UtilBD.CreateOpenConnection();
-            campos = new object[] { "@instanteFim", OleDbType.Date, dataHoraFim, "@codComunicacao", OleDbType.Integer, chamada["codComunicacao"] };
-            UtilBD.ExecuteUpdate(conn, "update tblComunicacoesEfectuadas set activa=false,instanteFim=? where codComunicacao=?", campos);
-            if (ObterTarifarioNumero(numeroOrigem) == EnumGeral.CARTAO_RECARREGAVEL)
+            try
             {
-                campos = new object[] { "@valor", OleDbType.Double, valor, "@codCartao", OleDbType.Integer, chamada["codCartao"] };
-                UtilBD.ExecuteUpdate(conn, "update tblCartoes set saldoActual=saldoActual-? where codCartao=?", campos);
+                campos = new object[] { "@instanteFim", OleDbType.Date, dataHoraFim, "@codComunicacao", OleDbType.Integer, chamada["codComunicacao"] };
+                UtilBD.ExecuteUpdate(conn, "update tblComunicacoesEfectuadas set activa=false,instanteFim=? where codComunicacao=?", campos);
+                if (ObterTarifarioNumero(numeroOrigem) == EnumGeral.CARTAO_RECARREGAVEL)
+                {
+                    campos = new object[] { "@valor", OleDbType.Double, valor, "@codCartao", OleDbType.Integer, chamada["codCartao"] };
+                    UtilBD.ExecuteUpdate(conn, "update tblCartoes set saldoActual=saldoActual-? where codCartao=?", campos);
+                }
+                return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
             }
-            conn.Close();
-            return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
+            finally
+            {
+                conn.Close();
+            }
         }
 
         #endregion
@@ -139,9 +145,15 @@ namespace Telecomunicacoes
                     "@activa", OleDbType.Boolean, true, "@instanteInicio", OleDbType.Date, InstanteInicio, "@numeroOrigem", OleDbType.WChar, numeroOrigem,
                     "@numeroDestino", OleDbType.WChar, numeroDestino, "@precoPorSegundo", OleDbType.Double, precoPorSegundo, "@tipoComunicacao", OleDbType.WChar, "Chamada" };
                 OleDbConnection conn = UtilBD.CreateOpenConnection();
-                UtilBD.ExecuteUpdate(conn, stSql, campos);
-                conn.Close();
-                return resultado;
+                try
+                {
+                    UtilBD.ExecuteUpdate(conn, stSql, campos);
+                    return resultado;
+                }
+                finally
+                {
+                    conn.Close();
+                }
             }
         }
 

@@ -37,15 +37,21 @@ namespace Telecomunicacoes
             }
 
             OleDbConnection conn = UtilBD.CreateOpenConnection();
-            int codCliente = UtilBD.InsertAndGetID(conn, "insert into tblClientes(nome,morada,numeroContribuinte,numeroBI) values(?,?,?,?)", CamposCliente(nome, morada, numeroContribuinte, numeroBI));
-            for (int i = 0; i < numeroCartaoAssociado.Length; i++)
+            try
             {
-                object[] campos ={ "@codCliente", OleDbType.Integer, codCliente, "@numeroTelefoneAssociado", OleDbType.Integer, numeroTelemovelAssociado[i],
-                    "@codCartao", OleDbType.Integer, numeroCartaoAssociado[i] };
-                UtilBD.ExecuteUpdate(conn, "update tblCartoes set codCliente=?,numeroTelefoneAssociado=? where codCartao=?", campos);
+                int codCliente = UtilBD.InsertAndGetID(conn, "insert into tblClientes(nome,morada,numeroContribuinte,numeroBI) values(?,?,?,?)", CamposCliente(nome, morada, numeroContribuinte, numeroBI));
+                for (int i = 0; i < numeroCartaoAssociado.Length; i++)
+                {
+                    object[] campos ={ "@codCliente", OleDbType.Integer, codCliente, "@numeroTelefoneAssociado", OleDbType.Integer, numeroTelemovelAssociado[i],
+                        "@codCartao", OleDbType.Integer, numeroCartaoAssociado[i] };
+                    UtilBD.ExecuteUpdate(conn, "update tblCartoes set codCliente=?,numeroTelefoneAssociado=? where codCartao=?", campos);
+                }
+                return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
             }
-            conn.Close();
-            return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
+            finally
+            {
+                conn.Close();
+            }
         }
 
         //Altera o cliente a partir da primeira linha da primeira tabela
@@ -59,9 +65,15 @@ namespace Telecomunicacoes
                 return EnumGeral.ERRO_CONVERSAO_VALORES;
             object[] campos = CamposCliente(cliente["nome"], cliente["morada"], cliente["numeroContribuinte"], cliente["numeroBI"], "@codCliente", OleDbType.Integer, codigoCliente);
             OleDbConnection conn = UtilBD.CreateOpenConnection();
-            int linhas = UtilBD.ExecuteUpdate(conn, "update tblClientes set nome=?,morada=?,numeroContribuinte=?,numeroBI=? where codCliente=?", campos);
-            conn.Close();
-            return linhas > 0 ? EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO : EnumGeral.OPERACAO_REALIZADA_COM_INSUCESO;
+            try
+            {
+                int linhas = UtilBD.ExecuteUpdate(conn, "update tblClientes set nome=?,morada=?,numeroContribuinte=?,numeroBI=? where codCliente=?", campos);
+                return linhas > 0 ? EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO : EnumGeral.OPERACAO_REALIZADA_COM_INSUCESO;
+            }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         DataSet ICliente.ObterCliente(string login, string password)
@@ -86,14 +98,20 @@ namespace Telecomunicacoes
             DataSet facturas = new DataSet();
             Factura factura = new Factura();
             OleDbConnection conn = UtilBD.CreateOpenConnection();
-            object[] campos ={ "@codCliente", OleDbType.Integer, codigoCliente };
-            foreach (DataRow linha in UtilBD.ExecuteDataSet("select codCartao from tblCartoes where codCliente=?", campos).Tables[0].Rows)
+            try
             {
-                campos = new object[] { "@codFactura", OleDbType.Integer, factura.Gerar((int)linha["codCartao"], dataInicio, dataFim) };
-                UtilBD.FillDataSet(conn, "select codFactura,codCartao,dataInicio,dataFim,valorTotal from tblFacturas where codFactura=?", campos, facturas, "Facturas");
+                object[] campos ={ "@codCliente", OleDbType.Integer, codigoCliente };
+                foreach (DataRow linha in UtilBD.ExecuteDataSet("select codCartao from tblCartoes where codCliente=?", campos).Tables[0].Rows)
+                {
+                    campos = new object[] { "@codFactura", OleDbType.Integer, factura.Gerar((int)linha["codCartao"], dataInicio, dataFim) };
+                    UtilBD.FillDataSet(conn, "select codFactura,codCartao,dataInicio,dataFim,valorTotal from tblFacturas where codFactura=?", campos, facturas, "Facturas");
+                }
+                return facturas;
             }
-            conn.Close();
-            return facturas;
+            finally
+            {
+                conn.Close();
+            }
         }
         #endregion
 

@@ -30,9 +30,15 @@ namespace Telecomunicacoes
             campos = new object[] { "@codCartao", OleDbType.Integer, codCartao, "@dataInicio", OleDbType.Date, dataInicio,
                 "@dataFim", OleDbType.Date, dataFim, "@valorTotal", OleDbType.Double, valorTotal };
             OleDbConnection conn = UtilBD.CreateOpenConnection();
-            int codFactura = UtilBD.InsertAndGetID(conn, "insert into tblFacturas(codCartao,dataInicio,dataFim,valorTotal) values(?,?,?,?)", campos);
-            conn.Close();
-            return codFactura;
+            try
+            {
+                int codFactura = UtilBD.InsertAndGetID(conn, "insert into tblFacturas(codCartao,dataInicio,dataFim,valorTotal) values(?,?,?,?)", campos);
+                return codFactura;
+            }
+            finally
+            {
+                conn.Close();
+            }
         }
     }
 }

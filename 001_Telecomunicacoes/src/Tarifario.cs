@@ -21,10 +21,16 @@ namespace Telecomunicacoes
                 {
                     //Prossegue na criação do tarifário
                     OleDbConnection conn = UtilBD.CreateOpenConnection();
-                    int codTarifario = UtilBD.InsertAndGetID(conn, "insert into tblTarifarios(tipoTarifario) values(?)",
-                        new object[] { "@tipoTarifario", OleDbType.WChar, DetalheTarifario.Tables[0].Rows[0]["tipoTarifario"] });
-                    GravaTarifario(conn, codTarifario, DetalheTarifario);
-                    conn.Close();
+                    try
+                    {
+                        int codTarifario = UtilBD.InsertAndGetID(conn, "insert into tblTarifarios(tipoTarifario) values(?)",
+                            new object[] { "@tipoTarifario", OleDbType.WChar, DetalheTarifario.Tables[0].Rows[0]["tipoTarifario"] });
+                        GravaTarifario(conn, codTarifario, DetalheTarifario);
+                    }
+                    finally
+                    {
+                        conn.Close();
+                    }
                 }
                 else
                     return EnumGeral.ADataSetTarifarioNaoPodeEstarVazio;
@@ -51,9 +57,15 @@ namespace Telecomunicacoes
                 {
                     //Prossegue com a alteração dos dados do tarifário
                     OleDbConnection conn = UtilBD.CreateOpenConnection();
-                    GravaTarifario(conn, codigoTarifario, DetalheTarifario);
-                    conn.Close();
-                    return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
+                    try
+                    {
+                        GravaTarifario(conn, codigoTarifario, DetalheTarifario);
+                        return EnumGeral.OPERACAO_REALIZADA_COM_SUCESSO;
+                    }
+                    finally
+                    {
+                        conn.Close();
+                    }
                 }
                 else
                     return EnumGeral.ErroAlterarTarifario;
