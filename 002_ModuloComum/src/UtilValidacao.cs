@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ModuloComum
 {
@@ -12,9 +13,9 @@ namespace ModuloComum
 
             try
             {
-                // Convert.ToInt32 also accepts surrounding whitespace and a leading sign. Any nine
-                // digits fit in an Int32, so only non-numeric text fails.
-                Convert.ToInt32(numero);
+                // Surrounding whitespace is accepted, a sign is not. Any nine digits fit in an
+                // Int32, so only text that is not nine digits fails.
+                Int32.Parse(numero, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite);
                 return true;
             }
             catch(Exception e)
