@@ -14,7 +14,7 @@ namespace Telecomunicacoes
         {
             Utilizador utilizador = new Utilizador();
 
-            if ((int)utilizador.ValidaUtilizador(login, password) == (int)EnumGeral.UtilizadorNaoExiste)
+            if (utilizador.ValidaUtilizador(login, password) == EnumGeral.UtilizadorNaoExiste)
                 return -1;
 
             Tarifario tarifario = new Tarifario();

@@ -81,7 +81,7 @@ namespace Telecomunicacoes
             EnumGeral user_autentication=utilizador.ValidaUtilizador(login,password);//Efectua a auntenticação do utilizador
             object[] campos ={ "@codTarifario", OleDbType.Integer, codigoTarifario.ToString() };
 
-            if ((int)user_autentication != (int)EnumGeral.UtilizadorNaoExiste)
+            if (user_autentication != EnumGeral.UtilizadorNaoExiste)
             {
                 StringBuilder stSql = new StringBuilder();
 
@@ -120,11 +120,11 @@ namespace Telecomunicacoes
         }
 
         //Devolve os tarifários que foram criados
-        System.Data.DataSet ITarifario.ObterTarifarios(string login, string password)
+        DataSet ITarifario.ObterTarifarios(string login, string password)
         {
             Utilizador utilizador = new Utilizador();
             EnumGeral user_autentication=utilizador.ValidaUtilizador(login,password);//Efectua a auntenticação do utilizador 
-            if ((int)user_autentication != (int)EnumGeral.UtilizadorNaoExiste)
+            if (user_autentication != EnumGeral.UtilizadorNaoExiste)
             {
                 //Obtém os dados do tarifário
                 return UtilBD.ExecuteDataSet("select codTarifario,tipoTarifario,descricao,dataInicioTarifario,valorComissao from TblTarifarios",null);

@@ -170,7 +170,7 @@ namespace Telecomunicacoes
         #region ExecuteScalar
         public static Object ExecuteScalar(String select)
         {
-            return (ExecuteScalar(CONN, select));
+            return ExecuteScalar(CONN, select);
         }
 
         public static Object ExecuteScalar(String conn, String select)

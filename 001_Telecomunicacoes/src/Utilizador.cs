@@ -22,15 +22,15 @@ namespace Telecomunicacoes
                 if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
                     if (ds.Tables[0].Rows[0]["TipoUtilizador"].ToString() == "1")
-                        return (EnumGeral)(int)EnumGeral.tipoUtilizadorAdministrador;
+                        return EnumGeral.tipoUtilizadorAdministrador;
                     else
-                        return (EnumGeral)(int)EnumGeral.TipoUtilizadorNormal;
+                        return EnumGeral.TipoUtilizadorNormal;
                 }
                 else
-                    return (EnumGeral)EnumGeral.UtilizadorNaoExiste;
+                    return EnumGeral.UtilizadorNaoExiste;
             }
             else
-                return (EnumGeral)EnumGeral.UtilizadorNaoExiste;
+                return EnumGeral.UtilizadorNaoExiste;
         }
 
         //Obtém o nome do utilizador com o login pesquisado
