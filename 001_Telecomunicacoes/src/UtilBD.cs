@@ -189,15 +189,15 @@ namespace Telecomunicacoes
 
         public static Object ExecuteScalar(OleDbConnection conn, String select)
         {
-            OleDbCommand rdr = new OleDbCommand(select, conn);
-            return rdr.ExecuteScalar();
+            OleDbCommand cmd = new OleDbCommand(select, conn);
+            return cmd.ExecuteScalar();
         }
 
         public static Object ExecuteScalar(OleDbTransaction tx, String select)
         {
-            OleDbCommand rdr = new OleDbCommand(select, tx.Connection);
-            rdr.Transaction = tx;
-            return rdr.ExecuteScalar();
+            OleDbCommand cmd = new OleDbCommand(select, tx.Connection);
+            cmd.Transaction = tx;
+            return cmd.ExecuteScalar();
         }
 
 
