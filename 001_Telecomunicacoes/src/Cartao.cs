@@ -115,9 +115,8 @@ namespace Telecomunicacoes
 
         public DataSet ObterDetalhesCartaoActivo(string numeroTelefone)
         {
-            UtilBD utilBD=new UtilBD();
             object[] campos ={ "@numeroTelefoneAssociado", OleDbType.Integer, numeroTelefone };
-            DataSet ds = new DataSet();
+            DataSet ds;
 
             ds = UtilBD.ExecuteDataSet("select tblCartoes.codCartao,tblCartoes.codCliente,tblCartoes.numeroTelefoneAssociado,tblCartoes.dataEmissao,tblCartoes.saldoActual,tblCartoes.cancelado,tblCartoes.tarifario,tblTarifarios.tipoTarifario,tblTarifarios.descricao,tblTarifarios.dataInicioTarifario,tblTarifarios.valorComissao " +
                           " from tblCartoes inner join tblTarifarios on tblCartoes.tarifario=tblTarifarios.codTarifario where numeroTelefoneAssociado=?", campos);
@@ -157,8 +156,7 @@ namespace Telecomunicacoes
             OleDbConnection conn = UtilBD.CreateOpenConnection();
             try
             {
-                int codCartao = UtilBD.InsertAndGetID(conn, "insert into tblCartoes(codCliente,numeroTelefoneAssociado,dataEmissao,saldoActual,cancelado,tarifario) values(?,?,?,?,false,?)", campos);
-                return codCartao;
+                return UtilBD.InsertAndGetID(conn, "insert into tblCartoes(codCliente,numeroTelefoneAssociado,dataEmissao,saldoActual,cancelado,tarifario) values(?,?,?,?,false,?)", campos);
             }
             finally
             {

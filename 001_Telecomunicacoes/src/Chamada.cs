@@ -24,7 +24,7 @@ namespace Telecomunicacoes
         //Regista o inicio da chamada
         EnumGeral IChamada.IniciaChamada(string login, string password, string numeroOrigem, string numeroDestino, DateTime dataHoraInicio)
         {
-            DataSet ds = new DataSet();
+            DataSet ds;
             object[] campos ={ "@login", OleDbType.WChar, login, "@password", OleDbType.WChar, password };
             //Vê se o utilizador existe
             ds = UtilBD.ExecuteDataSet("select count(*) as contador from tblUtilizadores where login=? and password=?", campos);
@@ -117,9 +117,8 @@ namespace Telecomunicacoes
             String stSql;
 
             //Obtem os dados do cartão para verificar se nos encontramos a falar de pós-pago ou pré-pago
-            DataSet ds = new DataSet();
+            DataSet ds;
             object[] campos ={ "@numeroAssociado", OleDbType.Char, numeroOrigem };
-            stSql = "";
             stSql = "select tblCartoes.codCartao,tblCartoes.codCliente,tblCartoes.numeroTelefoneAssociado,tblCartoes.dataEmissao, ";
             stSql += "tblCartoes.saldoActual,tblCartoes.Cancelado,tblCartoes.tarifario,tblTarifarios.tipoTarifario ";
             stSql += " from tblCartoes inner join tblTarifarios on tblCartoes.tarifario=tbltarifarios.codTarifario inner ";

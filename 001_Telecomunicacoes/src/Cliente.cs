@@ -78,8 +78,6 @@ namespace Telecomunicacoes
 
         DataSet ICliente.ObterCliente(string login, string password)
         {
-            UtilBD utilBD = new UtilBD();
-            
             return ObterClientes(login, password, "", null);
         }
 

@@ -32,8 +32,7 @@ namespace Telecomunicacoes
             OleDbConnection conn = UtilBD.CreateOpenConnection();
             try
             {
-                int codFactura = UtilBD.InsertAndGetID(conn, "insert into tblFacturas(codCartao,dataInicio,dataFim,valorTotal) values(?,?,?,?)", campos);
-                return codFactura;
+                return UtilBD.InsertAndGetID(conn, "insert into tblFacturas(codCartao,dataInicio,dataFim,valorTotal) values(?,?,?,?)", campos);
             }
             finally
             {

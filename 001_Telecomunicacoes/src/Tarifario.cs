@@ -47,7 +47,7 @@ namespace Telecomunicacoes
             Utilizador utilizador = new Utilizador();
             if (utilizador.ValidaUtilizador(login,password) == EnumGeral.tipoUtilizadorAdministrador)
             {
-                DataSet ds = new DataSet();
+                DataSet ds;
 
                 object[] campos ={ "@codTarifario", OleDbType.Integer, codigoTarifario.ToString() };
 
@@ -100,7 +100,7 @@ namespace Telecomunicacoes
         //Obtém as "estruturas" de tabelas dos campos associados a um tarifário
         DataSet ITarifario.ObterDetalheTarifario(string login, string password)
         {
-            DataSet ds = new DataSet();
+            DataSet ds;
             DataSet dsTable = new DataSet();
             ds = UtilBD.ExecuteDataSet("select top 1 * from tblTarifarios ;", null);
             ds.Tables[0].TableName = "Tarifario";

@@ -13,7 +13,7 @@ namespace Telecomunicacoes
         //Valida o utilizador pelo login e pela password
         public EnumGeral ValidaUtilizador(string login, string password)
         {
-            DataSet ds = new DataSet();
+            DataSet ds;
             object[] campos ={ "@login", OleDbType.WChar, login, "@password", OleDbType.WChar, password };
             ds = UtilBD.ExecuteDataSet("select codUtilizador,nome,tipoUtilizador,login,password from tblUtilizadores where login=? and password=?", campos);
             if (ds.IsInitialized)
